@@ -54,3 +54,4 @@ using System.Runtime.InteropServices;
 //       documentation for more information on this.
 //
 [assembly: AssemblyVersion("2.0.20222.566")]
+[assembly: InternalsVisibleTo("Tests")]

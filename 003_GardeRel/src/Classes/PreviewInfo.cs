@@ -1,0 +1,9 @@
+namespace GardeRel.Classes
+{
+    /// <summary>
+    /// Designer data saved by DesignerSerializer.
+    /// </summary>
+    public class PreviewInfo
+    {
+    }
+}

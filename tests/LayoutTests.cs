@@ -15,7 +15,7 @@ namespace Tests
     {
         private class MouseLayout : DashboardLayout
         {
-            public void Move(Point pt, MouseButtons button = MouseButtons.None) => OnMouseMove(new MouseEventArgs(button, 0, pt.X, pt.Y, 0));
+            public void MoveTo(Point pt, MouseButtons button = MouseButtons.None) => OnMouseMove(new MouseEventArgs(button, 0, pt.X, pt.Y, 0));
             public void Down(Point pt) => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, pt.X, pt.Y, 0));
             public void Up(Point pt) => OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, pt.X, pt.Y, 0));
         }
@@ -59,17 +59,17 @@ namespace Tests
 
         private void Drag(Point from, Point to)
         {
-            _layout.Move(from);
+            _layout.MoveTo(from);
             _layout.Down(from);
-            _layout.Move(from + new Size(20, 0), MouseButtons.Left);
-            _layout.Move(to, MouseButtons.Left);
+            _layout.MoveTo(from + new Size(20, 0), MouseButtons.Left);
+            _layout.MoveTo(to, MouseButtons.Left);
             _layout.Up(to);
         }
 
         /// <summary>Drags a container by its tool icon, which shows once the pointer is over it.</summary>
         private void DragByIcon(Panel panel, Point to)
         {
-            _layout.Move(Center(panel));
+            _layout.MoveTo(Center(panel));
             var icon = panel.Controls.OfType<ToolIconBox>().Single();
             Drag(_layout.PointToClient(icon.PointToScreen(new Point(8, 8))), to);
         }
@@ -148,7 +148,7 @@ namespace Tests
         {
             var child = new Label();
             var panel = Add("a", child);
-            _layout.Move(Center(panel));
+            _layout.MoveTo(Center(panel));
 
             Menu("Maximize");
             Assert.Same(_form, child.Parent.Parent);
@@ -157,7 +157,7 @@ namespace Tests
             Assert.Same(panel, child.Parent);
             Assert.True(_layout.Enabled);
 
-            _layout.Move(Center(panel));
+            _layout.MoveTo(Center(panel));
             Menu("Hide");
             Assert.False(panel.Visible);
             Menu("Show all");

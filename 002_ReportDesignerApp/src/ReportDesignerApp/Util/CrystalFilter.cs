@@ -121,13 +121,14 @@ namespace ReportDesignerApp.Util
 
 		private static void AddField(XmlElement fields, ReportObject obj, int type, int offset, Section section, ImportMessages messages)
 		{
-			string text = null, flag = null;
+			string text = null, flag = null, flagValue = "1";
 			if (obj is TextObject)
 				text = ((TextObject)obj).Text;
 			else if (obj is FieldObject)
 			{
 				text = ((FieldObject)obj).DataSource.Name;
 				flag = "Calculated";
+				flagValue = "-1";
 			}
 			else if (obj is LineObject)
 				flag = "LineSlant";
@@ -145,7 +146,7 @@ namespace ReportDesignerApp.Util
 			if (text != null)
 				Append(field, "Text", text);
 			if (flag != null)
-				Append(field, flag, flag == "Calculated" ? "-1" : "1");
+				Append(field, flag, flagValue);
 			Append(field, "Left", obj.Left.ToString());
 			Append(field, "Top", (obj.Top + offset).ToString());
 			Append(field, "Width", obj.Width.ToString());

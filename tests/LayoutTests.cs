@@ -151,10 +151,12 @@ namespace Tests
             _layout.MoveTo(Center(panel));
 
             Menu("Maximize");
-            Assert.Same(_form, child.Parent.Parent);
+            var overlay = child.Parent;
+            Assert.Same(_form, overlay.Parent);
             Assert.False(_layout.Enabled);
             Menu("Restore");
             Assert.Same(panel, child.Parent);
+            Assert.True(overlay.IsDisposed);
             Assert.True(_layout.Enabled);
 
             _layout.MoveTo(Center(panel));
@@ -183,6 +185,11 @@ namespace Tests
             var edge = new Point(panel.Right - 2, Center(panel).Y);
             Drag(edge, edge + new Size(17, 0));
             Assert.Equal(new Size(220, 100), panel.Size);
+
+            _layout.Options.Span = new Size(5, 5);
+            edge = new Point(panel.Right - 2, Center(panel).Y);
+            Drag(edge, edge + new Size(12, 0));
+            Assert.Equal(new Size(230, 100), panel.Size);
         }
 
         [Fact]

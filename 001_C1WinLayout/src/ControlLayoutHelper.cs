@@ -872,6 +872,8 @@ namespace C1.Win.Layout
             _maximizedItemContainer.Controls.AddRange(GetDetachingControls(_maximized, new Type[] { typeof(ToolIconBox) }));
             CaptionPanel.GetCaptionPanel(_maximizedItemContainer)?.MakeMaximized(false);
             _maximized.Parent = null;
+            _itemProps.Remove(_maximized);
+            _maximized.Dispose();
             _maximized = null;
             // The maximized reference is cleared first, because DeselectItemContainer ignores
             // calls while something is maximized.
@@ -1091,7 +1093,7 @@ namespace C1.Win.Layout
                 return num;
 
             var remainder = num % divider;
-            if (remainder < divider / 2)
+            if (remainder * 2 < divider)
             {
                 return num - remainder;
             }

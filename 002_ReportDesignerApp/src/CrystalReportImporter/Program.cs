@@ -8,7 +8,7 @@ namespace CrystalReportImporter
 		{
 			Console.WriteLine("WELSANO, Version 2.0.20222.566");
 			Console.WriteLine("Crystal Report Importer for VS2008");
-			bool bUserAsync = false;
+			bool bUseRas = false;
 			string[] sArgs = new string[3];
 			int j = 0;
 
@@ -16,7 +16,7 @@ namespace CrystalReportImporter
 			for (int i = 0; i < args.Length; i++)
 				{
 				if (args[i] == "/RAS")
-					bUserAsync = true;
+					bUseRas = true;
 				else
 					{
 					if (j < sArgs.Length)
@@ -34,7 +34,7 @@ namespace CrystalReportImporter
 
 			try 
 				{
-				ReportDesignerApp.Util.CrystalFilter.DoImport(sArgs[0], sArgs[1], sArgs[2], bUserAsync);					
+				ReportDesignerApp.Util.CrystalFilter.DoImport(sArgs[0], sArgs[1], sArgs[2], bUseRas);					
 				}
 			catch (System.TypeInitializationException)
 				{

@@ -9,11 +9,11 @@ namespace ReportDesignerApp.Util
 	{
 		public ImportMessage Add(ImportMessageType type, string text)
 		{
-			var imError = new ImportMessage(type, text);
+			var message = new ImportMessage(type, text);
 
-			Add(imError);
+			Add(message);
 
-			return imError;
+			return message;
 		}
 
 		public void Save(string fileName)
@@ -24,11 +24,11 @@ namespace ReportDesignerApp.Util
 
 			var doc = new XmlDocument();
 
-			var messagesNode = (XmlElement)doc.AppendChild(doc.CreateElement("Messages"));
+			var messagesNode = doc.AppendChild(doc.CreateElement("Messages"));
 
 			foreach (var im in this)
 			{
-				var messageNode = (XmlElement)messagesNode.AppendChild(doc.CreateElement("Message"));
+				var messageNode = messagesNode.AppendChild(doc.CreateElement("Message"));
 
 				messageNode.Attributes.Append(doc.CreateAttribute("type")).Value = im.Type.ToString();
 				messageNode.InnerText = im.Text;

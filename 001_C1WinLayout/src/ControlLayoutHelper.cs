@@ -56,7 +56,6 @@ namespace C1.Win.Layout
             _defaultcontextMenu = new ContextMenuStrip();
             _defaultcontextMenu.Opening += (s, e) =>
             {
-                var src = (s as ContextMenuStrip).SourceControl;
                 var hasCaption = HasCaptionPanel(_selectedItemContainer);
                 // Maximize is offered only when nothing is maximized, a container is selected, and
                 // it has no caption panel. A caption panel presumably offers its own icons.
@@ -180,7 +179,7 @@ namespace C1.Win.Layout
 
         #region properties
 
-        internal bool Initalizing { get; set; }
+        internal bool Initializing { get; set; }
 
         #region Theme
         internal DashboardTheme Theme
@@ -246,12 +245,12 @@ namespace C1.Win.Layout
 
         internal void BeginInit()
         {
-            Initalizing = true;
+            Initializing = true;
         }
 
         internal void EndInit()
         {
-            Initalizing = false;
+            Initializing = false;
             SetEvents(_control);
             _control.ContextMenuStrip = GetContextMenuForToolIcon();
             // Only at run time, not on a design surface, the control fills its parent. In the
@@ -394,8 +393,7 @@ namespace C1.Win.Layout
 
         internal object GetItemContainerOnPoint(Point pt)
         {
-            Control ctrl = _control.GetChildAtPoint(UseRTL(pt), GetChildAtPointSkip.Invisible);
-            return ctrl;
+            return _control.GetChildAtPoint(UseRTL(pt), GetChildAtPointSkip.Invisible);
         }
 
         internal void AddRange(ICollection objects)
@@ -524,8 +522,7 @@ namespace C1.Win.Layout
                 return DragType.None;
             pt = UseRTL(pt);
             var ctrl = itemContainer as Control;
-            var ople = ctrl.Enabled;
-            if (!ople)
+            if (!ctrl.Enabled)
                 return DragType.None;
             var pti = TranslatePoint(ctrl, pt);
 
@@ -546,7 +543,7 @@ namespace C1.Win.Layout
 
             // A click on any child other than the caption panel belongs to that child. So it
             // neither drags nor resizes the container.
-            var control = ctrl.GetChildAtPoint(pti, GetChildAtPointSkip.Invisible) as Control;
+            var control = ctrl.GetChildAtPoint(pti, GetChildAtPointSkip.Invisible);
             if (control != null && !(control is CaptionPanel))
                 return DragType.None;
 
@@ -1089,7 +1086,7 @@ namespace C1.Win.Layout
         /// </summary>
         private int RoundNum(int num, int divider)
         {
-            if (divider == 1) // no rounding neeeded
+            if (divider == 1) // no rounding needed
                 return num;
 
             var remainder = num % divider;

@@ -38,16 +38,15 @@ namespace C1.Win.Layout
 
             foreach (Control item in _control.Controls)
             {
-                Panel tabControl = item as Panel;
-                if (tabControl == null)
+                Panel panel = item as Panel;
+                if (panel == null)
                     throw new NotChildContainerException();
 
-                string id = _helper.GetId(tabControl);
+                string id = _helper.GetId(panel);
                 if (this[id] != null)
                     throw new DuplicateNameException();
 
-                DashboardItem win = new DashboardControlItem(_helper, item, id, item.Controls);
-                _items.Add(win);
+                _items.Add(new DashboardControlItem(_helper, item, id, item.Controls));
             }
         }
 

@@ -51,9 +51,9 @@ namespace C1.Win.Layout
                     var width = value.Width + panel.Padding.Horizontal;
                     var height = value.Height + panel.Padding.Vertical;
                     if (panel.Width < width)
-                        panel.Width = value.Width + panel.Padding.Horizontal;
+                        panel.Width = width;
                     if (panel.Height < height)
-                        panel.Height = value.Height + panel.Padding.Vertical;
+                        panel.Height = height;
                 }
             }
             changeService?.OnComponentChanged(value, null, null, null);

@@ -53,7 +53,7 @@ namespace C1.Win.Layout
 
             Control toolIcon = null;
 
-            // в любом случае удаляем лишние контролы
+            // in any case, extra tool icons are removed
             foreach (Control tmp in parent.Controls)
             {
                 if (tmp is ToolIconBox)
